@@ -1,0 +1,13 @@
+namespace UpgraderPlus
+{
+    public enum EnumWlanVersionReadStatus
+    {
+        DIAG_WLAN_VERSION_READ_SUCCESS,
+        DIAG_WLAN_VERSION_UPDATE_FAILED,
+        DIAG_WLAN_VERSION_WLAN_FW_INCORRECT,
+        DIAG_WLAN_VERSION_READ_FAIL_CMD,    // RETRY -- WLAN cmd failure
+        DIAG_WLAN_VERSION_READ_FAIL_MODULE_OFF,
+        DIAG_WLAN_VERSION_NOT_CHECKED,
+        DIAG_WLAN_VERSION_UPDATE_IN_PROGRESS
+    };
+}

@@ -1,0 +1,12 @@
+namespace UpgraderPlus
+{
+    public enum FTPOperations
+    {
+        LIST = 0,
+        PUT,
+        GET,
+        READ,
+        DELETE,
+        CLOSE
+    };
+}

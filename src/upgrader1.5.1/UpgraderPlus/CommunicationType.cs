@@ -1,0 +1,10 @@
+namespace UpgraderPlus
+{
+    public enum CommunicationType
+    {
+        ZING = 0,
+        FTP,
+        TELNET,
+        TEST
+    };
+}
