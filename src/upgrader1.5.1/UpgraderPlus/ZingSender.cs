@@ -106,8 +106,8 @@ namespace UpgraderPlus
         {
             try
             {
-                sock.Send(data, 0, dataLen, SocketFlags.None);
                 tmrResponse.Start();
+                sock.Send(data, 0, dataLen, SocketFlags.None);
             }
             catch (Exception ex1)
             {
