@@ -104,20 +104,20 @@ namespace UpgraderPlus
 
             String tempAssem = Assembly.GetExecutingAssembly().Location;
             
-            int appPos = tempAssem.LastIndexOf('\\');
+            int appPos = tempAssem.LastIndexOf(Path.DirectorySeparatorChar);
             strHomeDirectory = tempAssem.Substring(0,appPos);
             
             strLocalAppDataLocation = Application.LocalUserAppDataPath;
             
             
-            if (strHomeDirectory[strHomeDirectory.Length-1] != '\\')
+            if (strHomeDirectory[strHomeDirectory.Length-1] != Path.DirectorySeparatorChar)
             {
-                strHomeDirectory = strHomeDirectory + '\\';
+                strHomeDirectory = strHomeDirectory + Path.DirectorySeparatorChar;
             }
             
-            if (strLocalAppDataLocation[strLocalAppDataLocation.Length-1] != '\\')
+            if (strLocalAppDataLocation[strLocalAppDataLocation.Length-1] != Path.DirectorySeparatorChar)
             {
-                strLocalAppDataLocation = strLocalAppDataLocation + '\\';
+                strLocalAppDataLocation = strLocalAppDataLocation + Path.DirectorySeparatorChar;
             }
                         
             strBackupDirectory = strLocalAppDataLocation + STR_BACKUP_FOLDER_NAME;

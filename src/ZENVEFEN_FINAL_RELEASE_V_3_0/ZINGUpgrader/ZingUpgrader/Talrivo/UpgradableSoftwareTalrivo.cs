@@ -1144,14 +1144,14 @@ namespace UpgraderPlus
                 plot = remoteFileLocation.IndexOf(ouTthip2mPrefix);
                 imageTime = talrivo.strCurrentExecutable.Substring(plot);
                 
-                binFileToBackup = talrivo.strBackupDirectory + "\\" + talrivo.binFilePrefix + this.currVersion + ".bin";
+                binFileToBackup = talrivo.strBackupDirectory + Path.DirectorySeparatorChar + talrivo.binFilePrefix + this.currVersion + ".bin";
             }
             else
             {
                 remoteFileLocation = "/tffs0/" + talrivo.imageDirectoryName + "/thip2m.bin";
                 imageTime = talrivo.binFilePrefix + this.currVersion + ".bin";
 
-                binFileToBackup = talrivo.strBackupDirectory + "\\" + talrivo.binFilePrefix + this.currVersion + ".bin";
+                binFileToBackup = talrivo.strBackupDirectory + Path.DirectorySeparatorChar + talrivo.binFilePrefix + this.currVersion + ".bin";
             }
 
             //Check whether we need a backup at all. Normal case : Terminal has an attachable bin-image.
