@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace UpgraderPlus
@@ -44,7 +45,8 @@ namespace UpgraderPlus
             ToolStripMenuItem mnuHelp = new ToolStripMenuItem("Help");
             mnuHelp.DropDownItems.Add("About", null, delegate
             {
-                platform.HandleAboutMenuClicked(Application.ProductName + " " + Application.ProductVersion + Environment.NewLine + Application.CompanyName);
+                AssemblyName assembly = Assembly.GetExecutingAssembly().GetName();
+                platform.HandleAboutMenuClicked(assembly.Name + " " + assembly.Version);
             });
             menu.Items.Add(mnuTools);
             menu.Items.Add(mnuHelp);

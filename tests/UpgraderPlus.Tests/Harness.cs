@@ -31,6 +31,7 @@ namespace UpgraderPlus.Tests
             start.RedirectStandardError = true;
             process = Process.Start(start);
             process.OutputDataReceived += delegate (object s, DataReceivedEventArgs e) { lock (output) { output.Add(e.Data); } };
+            process.ErrorDataReceived += delegate (object s, DataReceivedEventArgs e) { lock (output) { output.Add(e.Data); } };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             Harness.WaitFor(delegate
@@ -45,9 +46,12 @@ namespace UpgraderPlus.Tests
 
         public String[] Binaries { get { return Directory.GetFiles(Path.Combine(strRoot, "tffs0", "bin")).Select(Path.GetFileName).OrderBy(n => n).ToArray(); } }
 
-        public int Requests(String strRequest)
+        /// <summary>
+        /// How many lines of the stand-in's output contain the text.
+        /// </summary>
+        public int Count(String strText)
         {
-            lock (output) { return output.Count(l => l != null && l.StartsWith("ZING request " + strRequest + ",")); }
+            lock (output) { return output.Count(l => l != null && l.Contains(strText)); }
         }
 
         public void Dispose()
@@ -123,6 +127,7 @@ namespace UpgraderPlus.Tests
     {
         public static readonly String strHome = AppDomain.CurrentDomain.BaseDirectory;
         public static readonly String strRepository = FindRepository();
+        public static readonly String strBackup = Path.Combine(Application.LocalUserAppDataPath, TerminalPlatform.STR_BACKUP_FOLDER_NAME);
 
         private static String FindRepository()
         {
@@ -182,17 +187,18 @@ namespace UpgraderPlus.Tests
         }
 
         /// <summary>
-        /// Puts the given new binaries, and no other, beside the program.
+        /// Puts the given binaries, and no other, in the folder.
         /// </summary>
-        public static void NewBinaries(params String[] versions)
+        public static void Binaries(String strFolder, params String[] versions)
         {
-            foreach (String strFile in Directory.GetFiles(strHome, "thip2m_*.bin"))
+            Directory.CreateDirectory(strFolder);
+            foreach (String strFile in Directory.GetFiles(strFolder, "thip2m_*.bin"))
             {
                 File.Delete(strFile);
             }
             foreach (String strVersion in versions)
             {
-                File.WriteAllText(Path.Combine(strHome, "thip2m_" + strVersion + ".bin"), "NEW BINARY " + strVersion);
+                File.WriteAllText(Path.Combine(strFolder, "thip2m_" + strVersion + ".bin"), "BINARY " + strVersion);
             }
         }
     }
