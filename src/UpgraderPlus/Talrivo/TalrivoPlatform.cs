@@ -40,7 +40,6 @@ namespace UpgraderPlus
         public FTPCommands enmFTPCommand = FTPCommands.NO_ACTION_CMD;
         public EnumUpgradePrepState upgPrepState = EnumUpgradePrepState.UPG_PREP_INVALID;
         public EnumUpgradeState currUpgradeState = EnumUpgradeState.UPG_STATE_IDLE;
-        public EnumUpgradeProgressState enmUpgradeProgressState = EnumUpgradeProgressState.UPG_PROGRESS_IDLE;
 
         public bool blnIsOkToFTP;
         public bool blnConnectionDown;
@@ -297,22 +296,14 @@ namespace UpgraderPlus
                     }
 
                 case ZINGResponses.CHKDSK_RESPONSE:
-                    {
-                        currStateUI.SetStatus(InformationMessage.DiskReady);
-                        if (!blnIsRestoreInProgress)
-                        {
-                            upgPrepState = EnumUpgradePrepState.UPG_PREP_FS_READY;
-                            ContinueAfterReceive(software.Upgrade);
-                        }
-                        break;
-                    }
-
                 case ZINGResponses.HALT_GPRS_STACK_RESPONSE:
                     {
-                        currStateUI.SetStatus(InformationMessage.StackReady);
+                        bool blnDiskReady = (enmResponse == ZINGResponses.CHKDSK_RESPONSE);
+                        currStateUI.SetStatus(blnDiskReady ? InformationMessage.DiskReady : InformationMessage.StackReady);
+                        //A restore sends these itself and starts no upgrade step.
                         if (!blnIsRestoreInProgress)
                         {
-                            upgPrepState = EnumUpgradePrepState.UPG_PREP_STACK_READY;
+                            upgPrepState = blnDiskReady ? EnumUpgradePrepState.UPG_PREP_FS_READY : EnumUpgradePrepState.UPG_PREP_STACK_READY;
                             ContinueAfterReceive(software.Upgrade);
                         }
                         break;
@@ -462,7 +453,6 @@ namespace UpgraderPlus
         public void UI_UpdateUIUpgProgressState(EnumUpgradeProgressState enmState)
         {
             LogMessage(EnumLogLevel.DETAIL, ">> UI_UpdateUIUpgProgressState() " + enmState);
-            enmUpgradeProgressState = enmState;
             currStateUI.SetLight(enmState == EnumUpgradeProgressState.UPG_PROGRESS_SW_BIN ? Color.Yellow : Color.Green);
         }
 
