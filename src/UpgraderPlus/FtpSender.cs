@@ -170,14 +170,16 @@ namespace UpgraderPlus
                 {
                     byte[] buffer = new byte[FTP_BUFFER_SIZE];
                     long sent = 0;
-                    int count;
+                    int count, percent = 0;
                     while ((count = local.Read(buffer, 0, buffer.Length)) > 0)
                     {
                         remote.Write(buffer, 0, count);
                         sent += count;
-                        if (blnReportProgress)
+                        //The window is told of each new percent, not of each block.
+                        if (blnReportProgress && (int)(sent * 100 / local.Length) != percent)
                         {
-                            terminal.ReportProgress((int)(sent * 100 / local.Length));
+                            percent = (int)(sent * 100 / local.Length);
+                            terminal.ReportProgress(percent);
                         }
                     }
                 }
