@@ -317,9 +317,7 @@ namespace UpgraderPlus
 
                 default:
                     {
-                        currStateUI.ShowMessage(ErrorMessage.UnknownZing + Utility.ZingInfo(enmZINGCommand), platformName, MessageBoxIcon.Warning);
-                        currStateUI.SetStatus("");
-                        SetMouseCursor(CursorType.CT_NORMAL);
+                        ShowFailure(ErrorMessage.UnknownZing + Utility.ZingInfo(enmZINGCommand));
                         break;
                     }
             }//end-switch
@@ -398,21 +396,16 @@ namespace UpgraderPlus
             }
 
             blnIsRestoreInProgress = false;
-            currStateUI.ShowMessage(ErrorMessage.OperationFailed + Environment.NewLine + arg.errMsg + Environment.NewLine + InstructionMessage.SeeLogForDetails,
-                                    platformName, MessageBoxIcon.Warning);
-            currStateUI.SetStatus("");
             DisableProgressBar();
-            SetMouseCursor(CursorType.CT_NORMAL);
+            ShowFailure(ErrorMessage.OperationFailed + Environment.NewLine + arg.errMsg + Environment.NewLine + InstructionMessage.SeeLogForDetails);
         }//end-HandleCommunicationError()
 
         public override void HandleConnectionTimeout(CommunicationType communication)
         {
             LogMessage(EnumLogLevel.ERROR_REPORT, ">> HandleConnectionTimeout() " + Utility.ZingInfo(enmZINGCommand));
             blnConnectionDown = true;
-            currStateUI.ShowMessage(ErrorMessage.CannotConnect + Environment.NewLine + "- " + InstructionMessage.CheckPower
-                                    + Environment.NewLine + "- " + InstructionMessage.CheckCable, platformName, MessageBoxIcon.Warning);
-            currStateUI.SetStatus("");
-            SetMouseCursor(CursorType.CT_NORMAL);
+            ShowFailure(ErrorMessage.CannotConnect + Environment.NewLine + "- " + InstructionMessage.CheckPower
+                        + Environment.NewLine + "- " + InstructionMessage.CheckCable);
         }//end-HandleConnectionTimeout()
 
         public override void HandleResponseTimeout(CommunicationType communication)
@@ -429,11 +422,19 @@ namespace UpgraderPlus
                 return;
             }
 
-            currStateUI.ShowMessage((enmZINGCommand == ZINGCommands.VERSION_CMD) ? ErrorMessage.VersionRequestFailed
-                                    : ErrorMessage.OperationFailed + ErrorMessage.ConnectionTimeout, platformName, MessageBoxIcon.Warning);
+            ShowFailure((enmZINGCommand == ZINGCommands.VERSION_CMD) ? ErrorMessage.VersionRequestFailed
+                        : ErrorMessage.OperationFailed + ErrorMessage.ConnectionTimeout);
+        }//end-HandleResponseTimeout()
+
+        /// <summary>
+        /// Tells the user of a failed step: status cleared, cursor back to normal.
+        /// </summary>
+        private void ShowFailure(String strMessage)
+        {
+            currStateUI.ShowMessage(strMessage, platformName, MessageBoxIcon.Warning);
             currStateUI.SetStatus("");
             SetMouseCursor(CursorType.CT_NORMAL);
-        }//end-HandleResponseTimeout()
+        }
         #endregion //COMMUNICATION_EVENTS
 
         #region UI_UTILITIES
