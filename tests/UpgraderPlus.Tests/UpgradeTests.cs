@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace UpgraderPlus.Tests
@@ -26,6 +27,8 @@ namespace UpgraderPlus.Tests
                 using (App app = StartAndUpgrade(terminal, "2_30_31_0"))
                 {
                     app.WaitForStatus(InformationMessage.UpgradeCompleted + InformationMessage.Restarting);
+                    Thread.Sleep(12000);
+                    Assert.DoesNotContain(Harness.OpenForms(), f => f.Modal && f.Visible);
                     Assert.Equal("/tffs0/bin/thip2m_2_30_31_0.bin", terminal.Image);
                     Assert.Equal(new[] { "thip2m_2_30_30_1.bin", "thip2m_2_30_31_0.bin" }, terminal.Binaries);
                     Assert.Equal("BINARY 2_30_31_0", File.ReadAllText(Path.Combine(terminal.strRoot, "tffs0", "bin", "thip2m_2_30_31_0.bin")));

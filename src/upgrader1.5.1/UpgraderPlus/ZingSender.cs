@@ -140,10 +140,10 @@ namespace UpgraderPlus
                     flagHandleError = true;
 
                     sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                    sock.BeginConnect(new IPEndPoint(IPAddress.Parse(hostName), port), new AsyncCallback(ConnectCallback), sock);
-
                     //Start the connection timer (11 seconds) in case no terminal response is received.
                     tmrConnect.Start();
+
+                    sock.BeginConnect(new IPEndPoint(IPAddress.Parse(hostName), port), new AsyncCallback(ConnectCallback), sock);
                 }
                 else
                 {
