@@ -20,7 +20,16 @@ namespace UpgraderPlus
 
         public bool IsConnected()
         {
-            return sock != null && sock.Connected;
+            try
+            {
+                // Mono's Socket.Send can mark a socket connected again after another thread
+                // closed it; Available throws on a closed socket, which is not connected.
+                return sock != null && sock.Connected && sock.Available >= 0;
+            }
+            catch (ObjectDisposedException)
+            {
+                return false;
+            }
         }
 
         public void UpdateHost(String host)
