@@ -49,31 +49,47 @@ namespace UpgraderPlus.Tests
         }
 
         [Fact]
-        public void GetSoftwareVersion_WithNoAnswer_AsksOnceMoreThenFails()
+        public void GetSoftwareVersion_WithNoAnswer_AsksOnceMoreThenFails_OrCannotConnectWhenClosed()
         {
-            TcpListener silentTerminal = new TcpListener(IPAddress.Loopback, ZingSender.ZING_PORT_NUMBER);
-            silentTerminal.Start();
-            int connections = 0;
-            new Thread(delegate ()
+            foreach (bool blnClose in new[] { false, true })
             {
+                TcpListener silentTerminal = new TcpListener(IPAddress.Loopback, ZingSender.ZING_PORT_NUMBER);
+                silentTerminal.Start();
+                int connections = 0;
+                new Thread(delegate ()
+                {
+                    try
+                    {
+                        while (true)
+                        {
+                            Socket connection = silentTerminal.AcceptSocket();
+                            connections++;
+                            if (blnClose) { connection.Close(); }
+                        }
+                    }
+                    catch (SocketException) { }
+                }).Start();
                 try
                 {
-                    while (true) { silentTerminal.AcceptSocket(); connections++; }
+                    using (App app = new App())
+                    {
+                        String strMessage = Harness.Answer("OK");
+                        if (blnClose)
+                        {
+                            Assert.Contains(ErrorMessage.CannotConnect, strMessage);
+                        }
+                        else
+                        {
+                            Assert.Equal(ErrorMessage.VersionRequestFailed, strMessage);
+                            Assert.Equal(2, connections);
+                        }
+                        Assert.False(app.platform.blnIsOkToFTP);
+                    }
                 }
-                catch (SocketException) { }
-            }).Start();
-            try
-            {
-                using (App app = new App())
+                finally
                 {
-                    Assert.Equal(ErrorMessage.VersionRequestFailed, Harness.Answer("OK"));
-                    Assert.Equal(2, connections);
-                    Assert.False(app.platform.blnIsOkToFTP);
+                    silentTerminal.Stop();
                 }
-            }
-            finally
-            {
-                silentTerminal.Stop();
             }
         }
 

@@ -84,8 +84,15 @@ namespace UpgraderPlus
                     }
                     terminal.HandleDataArrival(responseData, CommunicationType.ZING);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    //A response still awaited is lost (a Disconnect() stops the wait first): the terminal is told.
+                    if (isWaitingForResponse)
+                    {
+                        CommunicationObject result = new CommunicationObject();
+                        result.errMsg = ex.ToString();
+                        terminal.HandleCommunicationError(result, CommunicationType.ZING);
+                    }
                     isWaitingForResponse = false;
                     if (IsConnected())
                     {
