@@ -44,6 +44,16 @@ namespace UpgraderPlus.Tests
 
         public String Image { get { return File.ReadAllText(Path.Combine(strRoot, "tffs0", "image")); } }
 
+        /// <summary>
+        /// A folder in place of /tffs0/image: the image pointer can't be written.
+        /// </summary>
+        public void BlockImage()
+        {
+            String strImage = Path.Combine(strRoot, "tffs0", "image");
+            File.Delete(strImage);
+            Directory.CreateDirectory(strImage);
+        }
+
         public String[] Binaries { get { return Directory.GetFiles(Path.Combine(strRoot, "tffs0", "bin")).Select(Path.GetFileName).OrderBy(n => n).ToArray(); } }
 
         /// <summary>

@@ -7,11 +7,17 @@ namespace UpgraderPlus.Tests
 {
     public class UpgradeTests
     {
-        private static App StartAndUpgrade(Terminal terminal, String strNewVersion)
+        private static App StartAndUpgrade(Terminal terminal, String strNewVersion, bool blnImageBlocked = false)
         {
             Harness.Binaries(Harness.strHome, strNewVersion);
             App app = new App();
             app.WaitForStatus(InformationMessage.VersionRetrieved);
+            if (blnImageBlocked)
+            {
+                //Out of BootROM mode the upgrade would fail earlier, reading the image pointer.
+                app.platform.blnBootRomMode = true;
+                terminal.BlockImage();
+            }
             app.Click("Upgrade");
             Assert.Contains(InstructionMessage.DoYouWantToUpgradeThese, Harness.Answer("Yes"));
             return app;
@@ -69,6 +75,18 @@ namespace UpgraderPlus.Tests
                     Assert.Equal(requests, terminal.Count("ZING request " + (int)ZINGCommands.WLAN_VERSION_REQ + ","));
                     Assert.Equal(0, terminal.Count("ZING request " + (int)ZINGCommands.CHKDSK_CMD + ","));
                 }
+            }
+        }
+
+        [Fact]
+        public void Upgrade_WhenTheImagePointerCannotBeWritten_FailsWithoutReset()
+        {
+            using (Terminal terminal = new Terminal())
+            using (App app = StartAndUpgrade(terminal, "2_30_31_0", true))
+            {
+                Assert.Contains(ErrorMessage.CannotWriteFile, Harness.Answer("OK"));
+                Assert.Equal("", app.Status);
+                Assert.NotEqual(EnumUpgradeState.UPG_STATE_BIN_DONE, app.platform.currUpgradeState);
             }
         }
 

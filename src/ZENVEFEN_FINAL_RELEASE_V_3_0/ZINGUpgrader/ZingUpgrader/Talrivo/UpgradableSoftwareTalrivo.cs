@@ -169,7 +169,7 @@ namespace UpgraderPlus
                     //Locate the corresponding backedup binary file,
                     foreach (string jobfile in fileList)
                     {
-                        if (jobfile.Contains(chosenVersion))
+                        if (Path.GetFileName(jobfile) == talrivo.binFilePrefix + chosenVersion + ".bin")
                         {
                             chosenVersionPath = jobfile;
                             break;
@@ -335,6 +335,12 @@ namespace UpgraderPlus
                 else
                 {
                     talrivo.LogMessage(EnumLogLevel.ERROR_REPORT, "[ Restore Error ] : new  file upload fail");
+                    //The terminal still points at the old image: no reset, the restore failed.
+                    System.IO.File.Delete(imagePointerFile);
+                    CommunicationObject failure = new CommunicationObject();
+                    failure.errMsg = ErrorMessage.CannotWriteFile + "/tffs0/" + talrivo.imagePointerFileName;
+                    talrivo.HandleCommunicationError(failure, CommunicationType.FTP);
+                    return;
                 }
             }
             //Delete the file generated.
@@ -996,6 +1002,12 @@ namespace UpgraderPlus
                 else
                 {
                     talrivo.LogMessage(EnumLogLevel.ERROR_REPORT, "[ Upgrade Error ] : new '" + imagePointerFile + "' file upload fail");
+                    //The terminal still points at the old image: no reset, the upgrade failed.
+                    System.IO.File.Delete(imagePointerFile);
+                    CommunicationObject failure = new CommunicationObject();
+                    failure.errMsg = ErrorMessage.CannotWriteFile + "/tffs0/" + talrivo.imagePointerFileName;
+                    talrivo.HandleCommunicationError(failure, CommunicationType.FTP);
+                    return;
                 }
             }
 
