@@ -13,7 +13,7 @@ namespace UpgraderPlus
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            GraphicsPath g = new GraphicsPath();
+            GraphicsPath path = new GraphicsPath();
             // smaller edges to fit big one
             Rectangle rc = ClientRectangle;
             rc.Inflate(-10, -10);
@@ -22,8 +22,8 @@ namespace UpgraderPlus
             e.Graphics.DrawEllipse(p, rc);
             // make a circular region                
             rc.Inflate(1, 1);
-            g.AddEllipse(rc);
-            Region = new Region(g);
+            path.AddEllipse(rc);
+            Region = new Region(path);
 
             base.OnPaint(e);
         }

@@ -102,10 +102,10 @@ namespace UpgraderPlus
             // while Application properties is getting the temporary
             // user config and log file that will appear after an upgrade
 
-            String tempAssem = Assembly.GetExecutingAssembly().Location;
+            String assemblyLocation = Assembly.GetExecutingAssembly().Location;
             
-            int appPos = tempAssem.LastIndexOf(Path.DirectorySeparatorChar);
-            strHomeDirectory = tempAssem.Substring(0,appPos);
+            int appPos = assemblyLocation.LastIndexOf(Path.DirectorySeparatorChar);
+            strHomeDirectory = assemblyLocation.Substring(0,appPos);
             
             strLocalAppDataLocation = Application.LocalUserAppDataPath;
             

@@ -116,11 +116,11 @@ namespace UpgraderPlus
                 tmrResponse.Start();
                 sock.Send(data, 0, dataLen, SocketFlags.None);
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
 
                 tmrResponse.Stop();
-                Logging.LogMessage(EnumLogLevel.ERROR_REPORT, "Zing error sending " + ex1.ToString());
+                Logging.LogMessage(EnumLogLevel.ERROR_REPORT, "Zing error sending " + ex.ToString());
                 try
                 {
                     Logging.LogMessage(EnumLogLevel.ERROR_REPORT, "Resending");

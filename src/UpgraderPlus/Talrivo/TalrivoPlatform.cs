@@ -32,7 +32,7 @@ namespace UpgraderPlus
         public String imagePointerFileName = "image";
 
         public String strIPAddress;
-        public String strImageDirectory;
+        public String strImagePointerFile;
         public String strCurrentExecutable = "";
 
         //Upgrade states.

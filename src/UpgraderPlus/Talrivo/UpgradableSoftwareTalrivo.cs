@@ -137,14 +137,14 @@ namespace UpgraderPlus
                 //Prepare a list for selection.
                 List<string> restoreCandidateList = new List<string>();
 
-                foreach (string jobjfile in fileList)
+                foreach (string backupFile in fileList)
                 {
-                    int prefixIndex, versionLen;
+                    int prefixIndex, extensionIndex;
 
-                    prefixIndex = jobjfile.IndexOf("thip2m_");
+                    prefixIndex = backupFile.IndexOf("thip2m_");
                     prefixIndex = prefixIndex + "thip2m_".Length;
-                    versionLen = jobjfile.IndexOf(".bin");
-                    string binarySuffix = jobjfile.Substring(prefixIndex, versionLen - prefixIndex);
+                    extensionIndex = backupFile.IndexOf(".bin");
+                    string binarySuffix = backupFile.Substring(prefixIndex, extensionIndex - prefixIndex);
                     restoreCandidateList.Add(Utility.SearchAndReplace(binarySuffix, "_", "."));
 
                 }//end-for
@@ -167,11 +167,11 @@ namespace UpgraderPlus
                     string chosenVersionPath = string.Empty;
 
                     //Locate the corresponding backedup binary file,
-                    foreach (string jobfile in fileList)
+                    foreach (string backupFile in fileList)
                     {
-                        if (Path.GetFileName(jobfile) == talrivo.binFilePrefix + chosenVersion + ".bin")
+                        if (Path.GetFileName(backupFile) == talrivo.binFilePrefix + chosenVersion + ".bin")
                         {
-                            chosenVersionPath = jobfile;
+                            chosenVersionPath = backupFile;
                             break;
                         }//endif
                     }//end-for
@@ -313,7 +313,7 @@ namespace UpgraderPlus
             }
             catch (Exception e)
             {
-                talrivo.LogMessage(EnumLogLevel.ERROR_REPORT, "Cannot create " + talrivo.strImageDirectory + " Error Message : " + e.ToString());
+                talrivo.LogMessage(EnumLogLevel.ERROR_REPORT, "Cannot create " + talrivo.strImagePointerFile + " Error Message : " + e.ToString());
                 return;
             }
 
@@ -759,20 +759,20 @@ namespace UpgraderPlus
             }
 
             //Iterate through all the files. 
-            foreach (string jobjFile in binFileList)
+            foreach (string binFile in binFileList)
             {
-                if (jobjFile != "" && jobjFile != " ")
+                if (binFile != "" && binFile != " ")
                 {
 
-                    if (jobjFile.Contains(currentBinaryStamp))
+                    if (binFile.Contains(currentBinaryStamp))
                     {
-                        talrivo.LogMessage(EnumLogLevel.INFO, "Bin file to RETAIN: " + jobjFile);
+                        talrivo.LogMessage(EnumLogLevel.INFO, "Bin file to RETAIN: " + binFile);
                     }
                     else
                     {
-                        deleteBinList.Add("/tffs0/" + talrivo.imageDirectoryName + "/" + jobjFile);
+                        deleteBinList.Add("/tffs0/" + talrivo.imageDirectoryName + "/" + binFile);
 
-                        talrivo.LogMessage(EnumLogLevel.INFO, "Bin file to delete: " + jobjFile);
+                        talrivo.LogMessage(EnumLogLevel.INFO, "Bin file to delete: " + binFile);
                         deletionCount += 1;
                     }
 
@@ -781,7 +781,7 @@ namespace UpgraderPlus
                 }//endif - invalid-filename
                 else
                 {
-                    talrivo.LogMessage(EnumLogLevel.INFO, "Unknown fspec  : " + jobjFile);
+                    talrivo.LogMessage(EnumLogLevel.INFO, "Unknown fspec  : " + binFile);
                 }//end-else
 
             }//end-for
@@ -937,7 +937,7 @@ namespace UpgraderPlus
 
 
    
-        private void RawFtpUploadBinary(string remoteFileLocation, String strImageDirectory)
+        private void RawFtpUploadBinary(string remoteFileLocation, String localBinaryFile)
         {
             talrivo.LogMessage(EnumLogLevel.INFO, "[Call]: rawFtpUploadBinary()");
 
@@ -950,7 +950,7 @@ namespace UpgraderPlus
             CommunicationObject communicationArg = new CommunicationObject();
             communicationArg.command = FTPOperations.PUT.ToString();
             communicationArg.arg1 = remoteFileLocation;
-            communicationArg.arg2 = strImageDirectory;
+            communicationArg.arg2 = localBinaryFile;
 
             talrivo.EnableProgressBar();
 
@@ -972,7 +972,7 @@ namespace UpgraderPlus
 
 
             string imagePointerFile = talrivo.strLocalAppDataLocation + talrivo.imagePointerFileName;
-            talrivo.strImageDirectory = imagePointerFile;
+            talrivo.strImagePointerFile = imagePointerFile;
 
             //Prepare the new "image-file".
             try
@@ -981,12 +981,12 @@ namespace UpgraderPlus
             } 
             catch (Exception e) 
             {
-                talrivo.LogMessage(EnumLogLevel.ERROR_REPORT, "Cannot create " + talrivo.strImageDirectory + " Error Message : " + e.ToString());
+                talrivo.LogMessage(EnumLogLevel.ERROR_REPORT, "Cannot create " + talrivo.strImagePointerFile + " Error Message : " + e.ToString());
                 return;
             }
             
             //Upload the new "image-file".
-            if (ftp.Upload(talrivo.strImageDirectory, "/tffs0/" + talrivo.imagePointerFileName).Equals("NO ERROR") == true)
+            if (ftp.Upload(talrivo.strImagePointerFile, "/tffs0/" + talrivo.imagePointerFileName).Equals("NO ERROR") == true)
             {
                 talrivo.LogMessage(EnumLogLevel.INFO, "[ Operation Complete ] : New '" + imagePointerFile + "' file upload Successful !");
             }
@@ -995,7 +995,7 @@ namespace UpgraderPlus
                 talrivo.LogMessage(EnumLogLevel.ERROR_REPORT, "[ Upgrade Error ] : new '" + imagePointerFile + "' file upload fail (Retrying)");
                 System.Threading.Thread.Sleep(2000);
                 //Upload the new "image-file".
-                if (ftp.Upload(talrivo.strImageDirectory, "/tffs0/" + talrivo.imagePointerFileName).Equals("NO ERROR") == true)
+                if (ftp.Upload(talrivo.strImagePointerFile, "/tffs0/" + talrivo.imagePointerFileName).Equals("NO ERROR") == true)
                 {
                     talrivo.LogMessage(EnumLogLevel.INFO, "[ Operation Complete ] : New '" + imagePointerFile + "' file upload Successful !");
                 }
@@ -1088,34 +1088,34 @@ namespace UpgraderPlus
             talrivo.LogMessage(EnumLogLevel.INFO, "Upgrading Software Ver: " + strNewVersion + " Prefix: " + targetReleaseStream);
 
 
-            bool blnTargetReached;
+            bool blnUpgradeAllowed;
             if (currentTerminalReleaseStream.Equals(targetReleaseStream))
             {
                 //Release Stream Match !
                 talrivo.LogMessage(EnumLogLevel.INFO, "Release Streams Match !");
-                blnTargetReached = true;
+                blnUpgradeAllowed = true;
             }
             else if (talrivo.blnFactoryUpgradeMode)
             {
                 //CASE: Enforced-Factory mode - any release-series accepted.
                 talrivo.LogMessage(EnumLogLevel.INFO, "Factory mode, Upgrade allowed!");
-                blnTargetReached = true;
+                blnUpgradeAllowed = true;
             }
             else if (currentTerminalReleaseStream.Substring(0, 2).Equals("0_")
                     || talrivo.blnBootRomMode || talrivo.blnOldBootRom)
             {
                 //In development release stream. OR In Bootrom-mode.
                 talrivo.LogMessage(EnumLogLevel.INFO, "Development/ET/BOOTROM-mode Upgrade allowed!");
-                blnTargetReached = true;
+                blnUpgradeAllowed = true;
             }
             else
             {
                 //Release Stream conflicts detected, forefeit the upgrade attempt !
-                blnTargetReached = false;
+                blnUpgradeAllowed = false;
                 talrivo.LogMessage(EnumLogLevel.INFO, "Upgrade Not permitted !");
             }
 
-            return blnTargetReached;
+            return blnUpgradeAllowed;
 
         }//end-Util_DetectReleaseSeriesConflict()
 
@@ -1139,12 +1139,12 @@ namespace UpgraderPlus
         private bool PerformCurrentReleaseBackup()
         {
             String remoteFileLocation;
-            String imageTime;
-            int plot;
+            String currentBinFileName;
+            int stemIndex;
 
             String binFileToBackup;
 
-            String ouTthip2mPrefix = talrivo.binFilePrefix.Substring(0, talrivo.binFilePrefix.Length - 1);
+            String binFileStem = talrivo.binFilePrefix.Substring(0, talrivo.binFilePrefix.Length - 1);
             talrivo.LogMessage(EnumLogLevel.INFO, "[Call]: performCurrentReleaseBackup()");
 
             currStateUI.SetStatus("Backing up current Release ...");
@@ -1153,15 +1153,15 @@ namespace UpgraderPlus
             {
                 remoteFileLocation = talrivo.strCurrentExecutable;
                 
-                plot = remoteFileLocation.IndexOf(ouTthip2mPrefix);
-                imageTime = talrivo.strCurrentExecutable.Substring(plot);
+                stemIndex = remoteFileLocation.IndexOf(binFileStem);
+                currentBinFileName = talrivo.strCurrentExecutable.Substring(stemIndex);
                 
                 binFileToBackup = talrivo.strBackupDirectory + Path.DirectorySeparatorChar + talrivo.binFilePrefix + this.currVersion + ".bin";
             }
             else
             {
                 remoteFileLocation = "/tffs0/" + talrivo.imageDirectoryName + "/thip2m.bin";
-                imageTime = talrivo.binFilePrefix + this.currVersion + ".bin";
+                currentBinFileName = talrivo.binFilePrefix + this.currVersion + ".bin";
 
                 binFileToBackup = talrivo.strBackupDirectory + Path.DirectorySeparatorChar + talrivo.binFilePrefix + this.currVersion + ".bin";
             }
@@ -1177,7 +1177,7 @@ namespace UpgraderPlus
                 //CASE: The Backup version exists with this machine.
                 //Skip the backup-attempt.
                 talrivo.LogMessage(EnumLogLevel.DETAIL, "FTP request to store :'" + remoteFileLocation + "' as '" + binFileToBackup + "'");
-                if (Directory.GetFiles(talrivo.strBackupDirectory, imageTime).Length != 0)
+                if (Directory.GetFiles(talrivo.strBackupDirectory, currentBinFileName).Length != 0)
                 {
                     talrivo.LogMessage(EnumLogLevel.INFO, "Backup version exists.");
                     return true;
