@@ -2,7 +2,7 @@ namespace UpgraderPlus
 {
     public enum CursorType
     {
-        CT_NORMAL = (int)0x00000,
-        CT_BUSY   = ((int)0x00001),
+        CT_NORMAL = 0x00000,
+        CT_BUSY   = 0x00001,
     };
 }

@@ -67,14 +67,12 @@ namespace UpgraderPlus
                     }
                     tmrResponse.Stop();
 
-                    byte[] temp = new Byte[dataLen];
-                    List<Byte> temp2;
+                    byte[] received = new Byte[dataLen];
 
-                    Array.Copy(data, 0, temp, 0, dataLen);
-                    temp2 = new List<Byte>(temp);
+                    Array.Copy(data, 0, received, 0, dataLen);
                     isWaitingForResponse = false;
 
-                    responseData.data = new List<byte>(temp2);
+                    responseData.data = new List<byte>(received);
 
                     if (IsConnected())
                     {
@@ -297,12 +295,12 @@ namespace UpgraderPlus
 
             Byte[] data = new Byte[5];
 
-            if ((temp & (~(Byte)0xFF)) != 0)
+            if ((temp & ~0xFF) != 0)
             {
                 Logging.LogMessage(EnumLogLevel.ERROR_REPORT, "ERROR - " +
                             "SendZINGCommandAndParamByte parameter out of range: "
                             + param.ToString());
-                temp &= (Byte)0xFF;
+                temp &= 0xFF;
             }
 
             // 4 bytes is Message Length
@@ -312,7 +310,7 @@ namespace UpgraderPlus
             data[2] = (Byte)((int)cmd / 256);
             data[3] = (Byte)((int)cmd % 256);
             // 1 byte param
-            data[4] = (Byte)temp;
+            data[4] = temp;
 
             Send(data, data.Length);
         }

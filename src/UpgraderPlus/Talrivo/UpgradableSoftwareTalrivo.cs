@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.IO;
 using System.Windows.Forms;
 using System.Timers;
@@ -141,8 +140,8 @@ namespace UpgraderPlus
                 {
                     int prefixIndex, extensionIndex;
 
-                    prefixIndex = backupFile.IndexOf("thip2m_");
-                    prefixIndex = prefixIndex + "thip2m_".Length;
+                    prefixIndex = backupFile.IndexOf(talrivo.binFilePrefix);
+                    prefixIndex = prefixIndex + talrivo.binFilePrefix.Length;
                     extensionIndex = backupFile.IndexOf(".bin");
                     string binarySuffix = backupFile.Substring(prefixIndex, extensionIndex - prefixIndex);
                     restoreCandidateList.Add(Utility.SearchAndReplace(binarySuffix, "_", "."));
@@ -309,7 +308,7 @@ namespace UpgraderPlus
             //Prepare the new "image-file".
             try
             {
-                System.IO.File.WriteAllText(@imagePointerFile, strRestoredExecutable);
+                System.IO.File.WriteAllText(imagePointerFile, strRestoredExecutable);
             }
             catch (Exception e)
             {
@@ -318,7 +317,7 @@ namespace UpgraderPlus
             }
 
             //Upload the new "image-file".
-            if (ftp.Upload(imagePointerFile, "/tffs0/" + talrivo.imagePointerFileName).Equals("NO ERROR") == true)
+            if (ftp.Upload(imagePointerFile, "/tffs0/" + talrivo.imagePointerFileName) == FtpSender.NO_ERROR)
             {
                 talrivo.LogMessage(EnumLogLevel.INFO, "[ Operation Complete ] : restore file upload Successful !");
                 currStateUI.SetStatus("Uploading Image file... ");
@@ -328,7 +327,7 @@ namespace UpgraderPlus
                 talrivo.LogMessage(EnumLogLevel.ERROR_REPORT, "[ Restore Error ] : new '" + imagePointerFile + "' file upload fail (Retrying)");
                 System.Threading.Thread.Sleep(2000);
                 //Upload the new "image-file".
-                if (ftp.Upload(imagePointerFile, "/tffs0/" + talrivo.imagePointerFileName).Equals("NO ERROR") == true)
+                if (ftp.Upload(imagePointerFile, "/tffs0/" + talrivo.imagePointerFileName) == FtpSender.NO_ERROR)
                 {
                     talrivo.LogMessage(EnumLogLevel.INFO, "[ Operation Complete ] : New '" + imagePointerFile + "' file restore Successful !");
                 }
@@ -554,7 +553,7 @@ namespace UpgraderPlus
                 case FTPCommands.CLS_INI_PROCEED_RAWFTP:
                     {
                         //Binary upload finished; upload the image-pointer on success.
-                        if (args.errMsg == "NO ERROR")
+                        if (args.errMsg == FtpSender.NO_ERROR)
                         {
                             talrivo.LogMessage(EnumLogLevel.INFO, "Binary Upload Complete, proceeding to 'image' upload.");
                             this.CreateAndSendImageFile();
@@ -977,7 +976,7 @@ namespace UpgraderPlus
             //Prepare the new "image-file".
             try
             {
-                System.IO.File.WriteAllText(@imagePointerFile, pointerText);
+                System.IO.File.WriteAllText(imagePointerFile, pointerText);
             } 
             catch (Exception e) 
             {
@@ -986,7 +985,7 @@ namespace UpgraderPlus
             }
             
             //Upload the new "image-file".
-            if (ftp.Upload(talrivo.strImagePointerFile, "/tffs0/" + talrivo.imagePointerFileName).Equals("NO ERROR") == true)
+            if (ftp.Upload(talrivo.strImagePointerFile, "/tffs0/" + talrivo.imagePointerFileName) == FtpSender.NO_ERROR)
             {
                 talrivo.LogMessage(EnumLogLevel.INFO, "[ Operation Complete ] : New '" + imagePointerFile + "' file upload Successful !");
             }
@@ -995,7 +994,7 @@ namespace UpgraderPlus
                 talrivo.LogMessage(EnumLogLevel.ERROR_REPORT, "[ Upgrade Error ] : new '" + imagePointerFile + "' file upload fail (Retrying)");
                 System.Threading.Thread.Sleep(2000);
                 //Upload the new "image-file".
-                if (ftp.Upload(talrivo.strImagePointerFile, "/tffs0/" + talrivo.imagePointerFileName).Equals("NO ERROR") == true)
+                if (ftp.Upload(talrivo.strImagePointerFile, "/tffs0/" + talrivo.imagePointerFileName) == FtpSender.NO_ERROR)
                 {
                     talrivo.LogMessage(EnumLogLevel.INFO, "[ Operation Complete ] : New '" + imagePointerFile + "' file upload Successful !");
                 }
@@ -1192,7 +1191,7 @@ namespace UpgraderPlus
                 //Attempt a FTP transfer.
                 string res = ftp.Download(remoteFileLocation, binFileToBackup);
                 //backup failed, inform the user.
-                if (res != "NO ERROR")
+                if (res != FtpSender.NO_ERROR)
                 {
                     talrivo.LogMessage(EnumLogLevel.ERROR_REPORT, "[ Upgrade Error ] : FTP GET failure.");
                     talrivo.LogMessage(EnumLogLevel.ERROR_REPORT, "FTP failure code: " + res);
